@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using MySql.Data.MySqlClient;
@@ -12,7 +13,7 @@ namespace DAL
         ///阿里云mysql数据库
         /// </summary>
         private static string connectStr = "server=203.0.113.10;port=3306;database=ch_data;user=<DB_USER>;password=<DB_PASSWORD>";
-        private static MySqlConnection conn = new MySqlConnection(connectStr);
+        private static MySqlConnection conn = new MySqlConnection(ConfigurationManager.ConnectionStrings["ch_data"]?.ConnectionString ?? connectStr);
         public DataTable Common_sql(string sql)
         {
             //连接用完后及时关闭，造成一直提示错误，
