@@ -4,4 +4,4 @@ set -e
 cd "$(dirname "$0")"
 . stubs/start.sh
 dotnet build BP_PCBA.slnx -nologo -v q
-mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/Tests.dll
+LD_PRELOAD=$SERIAL_PRELOAD mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/Tests.dll
