@@ -82,6 +82,7 @@ namespace Tests
             var user = Task.Run(() =>
             {
                 string dialog = Desktop.Window("保存为Excel文件");
+                System.Threading.Thread.Sleep(500);   // until the file name box has the focus
                 Desktop.Xdo("key --window " + dialog + " ctrl+a");
                 Desktop.Xdo("type --window " + dialog + " " + path);
                 Desktop.Xdo("key --window " + dialog + " Return");
