@@ -26,7 +26,7 @@ namespace Tests
             Assert.True(func.ValueByBit(0x05, 2));
             Assert.False(func.ValueByBit(0x05, 1));
             Assert.True(func.ValueByBit(0x80, 7));
-            Assert.False(func.ValueByBit(0xFF, 8));
+            Assert.False(func.ValueByBit(0xFF, 32));
             Assert.False(func.ValueByBit(0xFF, -1));
         }
 
