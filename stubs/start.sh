@@ -11,8 +11,16 @@ mysql -e "CREATE DATABASE IF NOT EXISTS ch_data; CREATE USER IF NOT EXISTS 'ch'@
   GRANT ALL ON ch_data.* TO 'ch'@'127.0.0.1';"
 mysql ch_data <"$stubs/CHTS/schema.sql"
 export DISPLAY=:99
-[ -e /tmp/.X11-unix/X99 ] || { Xvfb :99 -screen 0 1024x768x24 >/dev/null 2>&1 & sleep 1; }
+if ! xdotool getdisplaygeometry >/dev/null 2>&1; then
+  rm -f /tmp/.X99-lock /tmp/.X11-unix/X99   # left by a server that no longer runs
+  Xvfb :99 -screen 0 1024x768x24 >/dev/null 2>&1 &
+  for i in $(seq 50); do xdotool getdisplaygeometry >/dev/null 2>&1 && break; sleep 0.2; done
+fi
 export CABLE_PC=/tmp/bp_cable/pc CABLE_BOARD=/tmp/bp_cable/board SERIAL_PRELOAD=/tmp/bp_cable/modemlines.so
 mkdir -p /tmp/bp_cable
 gcc -shared -fPIC -o $SERIAL_PRELOAD "$stubs/serial/modemlines.c" -ldl
-pgrep -f link=$CABLE_PC >/dev/null || { socat pty,raw,echo=0,link=$CABLE_PC pty,raw,echo=0,link=$CABLE_BOARD >/dev/null 2>&1 & sleep 1; }
+if ! pgrep -f link=$CABLE_PC >/dev/null; then
+  rm -f $CABLE_PC $CABLE_BOARD
+  socat pty,raw,echo=0,link=$CABLE_PC pty,raw,echo=0,link=$CABLE_BOARD >/dev/null 2>&1 &
+  for i in $(seq 50); do [ -e $CABLE_PC ] && [ -e $CABLE_BOARD ] && break; sleep 0.2; done
+fi
