@@ -74,10 +74,12 @@ namespace Tests
         public void Save_Data_To_Cloud_stores_one_row_that_Mysql_Function_reads_back()
         {
             string batch = Guid.NewGuid().ToString("N");
+            var cloud = new Mysql_Function();
+            object before = cloud.Common_sql("SELECT COUNT(*) FROM bp_pcba_test_data").Rows[0][0];
             Assert.Equal(1, sqlite.Save_Data_To_Cloud(batch, "P1", "BP-01", "FAIL", "气泵测试"));
-            DataTable table = new Mysql_Function().Common_sql("SELECT p_id, p_style, result, fail_reason FROM bp_pcba_test_data WHERE batch_no='" + batch + "'");
-            Assert.Equal(1, table.Rows.Count);
-            Assert.Equal(new object[] { "P1", "BP-01", "FAIL", "气泵测试" }, table.Rows[0].ItemArray);
+            Assert.Equal((long)before + 1, cloud.Common_sql("SELECT COUNT(*) FROM bp_pcba_test_data").Rows[0][0]);
+            DataTable table = cloud.Common_sql("SELECT batch_no, p_id, p_style, result, fail_reason FROM bp_pcba_test_data ORDER BY id DESC LIMIT 1");
+            Assert.Equal(new object[] { batch, "P1", "BP-01", "FAIL", "气泵测试" }, table.Rows[0].ItemArray);
         }
 
         [Fact]
