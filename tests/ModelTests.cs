@@ -54,6 +54,8 @@ namespace Tests
             string path = Path.GetTempFileName();
             File.WriteAllText(path, "abc");
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5Encrypt.MD5.AbstractFile(path));
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))   // another reader has it open
+                Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MD5Encrypt.MD5.AbstractFile(path));
             using (var stream = new MemoryStream(Encoding.ASCII.GetBytes("xabc")))
             {
                 stream.Position = 1;

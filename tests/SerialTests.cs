@@ -56,9 +56,14 @@ namespace Tests
         }
 
         [Fact]
-        public void open_port_asks_for_a_port_when_none_is_chosen()
+        public void open_port_asks_for_a_port_when_none_is_chosen_and_reports_one_that_cannot_open()
         {
             var user = Desktop.Confirm("OK");   // 请选择串口
+            uart.open_port(ports, button, port, 115200);
+            Assert.True(user.Result);
+            Assert.False(port.IsOpen);
+            ports.SelectedIndex = ports.Items.Add("/tmp/bp_cable/absent");
+            user = Desktop.Confirm("OK");   // the error's message
             uart.open_port(ports, button, port, 115200);
             Assert.True(user.Result);
             Assert.False(port.IsOpen);

@@ -12,7 +12,7 @@ namespace DAL
         /// <summary>
         ///阿里云mysql数据库
         /// </summary>
-        private static string connectStr = "server=203.0.113.10;port=3306;database=ch_data;user=<DB_USER>;password=<DB_PASSWORD>";
+        private static string connectStr = "server=203.0.113.10;port=3306;database=ch_data";
         private static MySqlConnection conn = new MySqlConnection(ConfigurationManager.ConnectionStrings["ch_data"]?.ConnectionString ?? connectStr);
         public DataTable Common_sql(string sql)
         {
@@ -35,7 +35,10 @@ namespace DAL
                 MessageBox.Show(e.Message);
                 conn.Close();
             }
-            conn.Close();
+            finally
+            {
+                conn.Close();
+            }
             return mytable_all;
         }
 

@@ -67,11 +67,18 @@ namespace DAL
 
             SQLiteCommand command = conn.CreateCommand();
             command.CommandText = sql_insert_str;
-            int r = command.ExecuteNonQuery();
-            command.Dispose();
-            if (conn.State == ConnectionState.Open)
+            int r;
+            try
             {
-                conn.Close();
+                r = command.ExecuteNonQuery();
+            }
+            finally
+            {
+                command.Dispose();
+                if (conn.State == ConnectionState.Open)
+                {
+                    conn.Close();
+                }
             }
             return r;
         }

@@ -122,9 +122,9 @@ namespace DAL
 
             }
 
-            catch (ArgumentNullException e)
+            catch (Exception e)
             {
-                MessageBox.Show("{0} First exception.", e.Message);
+                MessageBox.Show(string.Format("{0} First exception.", e.Message));
             }
         }
 

@@ -124,7 +124,7 @@ namespace Model
                                 string tempStr = "";
                                 for (int jj = 1; jj < uIDataGridView.Columns.Count; jj++)
                                 {
-                                    tempStr += uIDataGridView.Rows[ii].Cells[jj].Value.ToString()+"\t,";
+                                    tempStr += uIDataGridView.Rows[ii].Cells[jj].Value?.ToString()+"\t,";
                                 }
                                 sw.WriteLine(tempStr);
                             }

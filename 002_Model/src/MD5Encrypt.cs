@@ -32,6 +32,7 @@ namespace Model
             var sourceBytes = Encoding.UTF8.GetBytes(source);
 
             var cryptoBytes = hashType.ComputeHash(sourceBytes);
+            hashType.Dispose();
 
             var md5Str = new StringBuilder();
 
@@ -64,7 +65,7 @@ namespace Model
         internal string AbstractFile(string fileName)
         {
             // FileMode.Open throws when the file does not exist.
-            using (FileStream fsRead = new FileStream(fileName, FileMode.Open))
+            using (FileStream fsRead = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
                 return AbstractFile(fsRead);
             }
