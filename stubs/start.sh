@@ -13,7 +13,8 @@ mysql ch_data <"$stubs/CHTS/schema.sql"
 export DISPLAY=:99
 if ! xdotool getdisplaygeometry >/dev/null 2>&1; then
   rm -f /tmp/.X99-lock /tmp/.X11-unix/X99   # left by a server that no longer runs
-  Xvfb :99 -screen 0 1024x768x24 >/dev/null 2>&1 &
+  # -noreset: a server that resets when its last client leaves refuses a client that connects meanwhile
+  Xvfb :99 -noreset -screen 0 1024x768x24 >/dev/null 2>&1 &
   for i in $(seq 50); do xdotool getdisplaygeometry >/dev/null 2>&1 && break; sleep 0.2; done
 fi
 export CABLE_PC=/tmp/bp_cable/pc CABLE_BOARD=/tmp/bp_cable/board SERIAL_PRELOAD=/tmp/bp_cable/modemlines.so
