@@ -62,9 +62,6 @@ namespace DAL
             {
                 conn.Open();
             }
-            SQLiteCommand cmd = new SQLiteCommand();
-            cmd.Connection = conn;
-
             SQLiteCommand command = conn.CreateCommand();
             command.CommandText = sql_insert_str;
             int r;
