@@ -33,7 +33,6 @@ namespace DAL
             catch (ArgumentNullException e)
             {
                 MessageBox.Show(e.Message);
-                conn.Close();
             }
             finally
             {
