@@ -106,7 +106,7 @@ namespace Tests
         {
             var uart = new Uart_Data_Deal();
             Assert.Equal("气泵测试", uart.Get_Test_Item_Name((int)Uart_Data_Deal.Test_Item_Index.ITEM_CHK_PUMP));
-            Assert.Equal("低电压测试", uart.Get_Test_Item_Name(9));
+            Assert.Equal("低电压测试", uart.Get_Test_Item_Name((int)Uart_Data_Deal.Test_Item_Index.ITEM_CHK_LOW_BAT));
         }
     }
 }

@@ -81,7 +81,7 @@ namespace Tests
         {
             ports.SelectedIndex = 0;
             uart.open_port(ports, button, port, 9600);
-            byte[] frame = uart.Cmd_Create(0x10, new byte[0]);
+            byte[] frame = uart.Cmd_Create((byte)Uart_Data_Deal.PcbaCmd.CMD_PCBA_READY, new byte[0]);
             byte[] long_data = Enumerable.Range(0, 500).Select(i => (byte)i).ToArray();
             uart.Com_Send_Hex(port, frame);
             uart.Com_Send_Hex(port, long_data);
